@@ -69,8 +69,8 @@ InitializeMethods(proxyFilePath);
 }
 
 private static void InitializeMethods(string dllFile) {
-// Any load or lookup failure is swallowed, leaving the fields null; later calls then throw a
-// NullReferenceException instead.
+// Any load or lookup failure is thrown on with its cause, so the class fails to load instead of
+// leaving the fields null.
 try {
 Assembly assem = Assembly.LoadFrom(dllFile);
 // The type name must match the class name substituted into the template, or GetType throws.
@@ -81,7 +81,9 @@ _GetInputParametersMethod = classType.GetMethod("GetInputParameters");
 _GetOutputParametersMethod = classType.GetMethod("GetOutputParameters");
 _subassemblyProxy = Activator.CreateInstance(classType);
 }
-catch( Exception ) { }
+catch( Exception ex ) {
+throw new ApplicationException("Failed to load the proxy from " + dllFile + "!", ex);
+}
 }
 
 private static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath) {
@@ -91,7 +93,7 @@ compilerParams.GenerateExecutable = false;
 using ( CSharpCodeProvider codeProvider = new CSharpCodeProvider() ) {
 CompilerResults results = codeProvider.CompileAssemblyFromSource(compilerParams, new string[] { sourceCodes });
 if ( results.Errors.HasErrors ) {
-throw new ApplicationException("Failed to compile assembly from source!" + results.Errors.ToString());
+throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, results.Errors.Cast<CompilerError>()));
 }
 }
 }

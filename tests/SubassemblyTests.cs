@@ -68,8 +68,18 @@ Assert.Equal(string.Format(Lines, "76a73f1e725142d39c6330d397b9fbc3 changed"), R
 public void ATemplateThatDoesNotCompileDeletesTheProxyAndThrows() {
 Run(0);
 WriteTemplate("not C#", 1);
-Assert.Contains("Failed to compile assembly from source!", Run(1));
+string output = Run(1);
+Assert.Contains("Failed to compile assembly from source!", output);
+Assert.Contains("error CS", output);
 Assert.False(File.Exists(_proxy));
+}
+
+[Fact]
+public void AProxyWithoutTheClassFailsToLoadWithTheCause() {
+File.WriteAllText(_template, File.ReadAllText(_template).Replace("namespace Autodesk.SubassemblyComposer.CivilRuntime", "namespace Other"));
+string output = Run(1);
+Assert.Contains("Failed to load the proxy", output);
+Assert.Contains("TypeLoadException", output);
 }
 
 }
