@@ -54,10 +54,7 @@ string sourceTemplate = File.ReadAllText(templatePath);
 string sourceCodes = sourceTemplate.Replace("%SubassemblyClassName_Proxy%", "RStO12_Tafel_2_Zeile_2_V2020_1");
 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "76a73f1e725142d39c6330d397b9fbc3");
 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.1361.0");
-string fileName_System_dll = "System.Windows.Forms.dll";
-string fileName_Microsoft_CSharp_dll = "Microsoft.CSharp.dll";
-string fileName_System_dll_244608 = "System.dll";
-string[] assembliesReferenced = new string[] { fileName_System_dll, fileName_Microsoft_CSharp_dll, fileName_System_dll_244608 };
+string[] assembliesReferenced = new string[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 // The old file is deleted before compiling so a stale library cannot be loaded if compilation
 // fails.
 if ( File.Exists(proxyFilePath) ) {
