@@ -24,8 +24,8 @@ _GetLogicalNamesMethod = null;
 _GetInputParametersMethod = null;
 _GetOutputParametersMethod = null;
 
-string executableFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-string proxyFilePath = Path.Combine(executableFolder, "76a73f1e725142d39c6330d397b9fbc3_Proxy.dll");
+string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+string proxyFilePath = Path.Combine(assemblyFolder, "76a73f1e725142d39c6330d397b9fbc3_Proxy.dll");
 
 string startupPath = Path.GetDirectoryName(Application.ExecutablePath);
 string templatePath = Path.Combine(startupPath, "ProxyDllTemplate.tpl");
